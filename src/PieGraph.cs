@@ -47,6 +47,7 @@ public class PieGraph : BasePie {
 	
 	private List<float> currentX = new List<float>();
 	private List<float> currentY = new List<float>();
+	int current = 0 ;
 	
 	private float deathTimer;
 	private bool finatHit;

@@ -118,11 +118,9 @@ namespace Assets.Levels {
 
             var add = new List<DetailedCoordinate>();
             foreach (var co in potentialPositions) {
-                // Only the last fact object checked decides this flag; earlier results are
-                // overwritten.
                 bool neighbourhhoodClear = false;
                 foreach (var other in from v in levelObjects where v is FactLevelObject select v as FactLevelObject) {
-                    neighbourhhoodClear =
+                    neighbourhhoodClear |=
                         co.X + size + 1 >= other.LeftBoundary &&
                         co.X - size - 1 <= other.RightBoundary &&
                         co.Y - size <= other.TopBoundary + (2 * (other.Size + 1) - 1) &&

@@ -188,10 +188,10 @@ namespace Assets.Levels
                 // which gives size 2.
                 var randomNr = UnityEngine.Random.Range(0f, 1f);
                 var number = 0.0;
-                var diamondIndex = DIAMOND_FILLRATE.Length + 1;
+                var diamondIndex = 0;
                 while (number < randomNr)
                 {
-                    number += DIAMOND_FILLRATE[DIAMOND_FILLRATE.Length + 1 - diamondIndex--];
+                    number += DIAMOND_FILLRATE[diamondIndex++];
                 }
                 // Falls back to the next smaller size that still has places. Size 1 always has
                 // places here because the loop condition checks it.

@@ -1,4 +1,3 @@
-using Assets.Interfaces;
 using UnityEngine;
 
 namespace Assets.Levels

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Interfaces;
 using LumenWorks.Framework.IO.Csv;
 using UnityEngine;
 using System.IO;

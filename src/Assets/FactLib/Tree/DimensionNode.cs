@@ -1,70 +1,83 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
-namespace Assets.FactLib.Tree
-{
-    public class DimensionNode : CloneableTreeNode
-    {
-        public DimensionNode(String name, String value)
-        {
+namespace Assets.FactLib.Tree {
+    /// <summary>
+    /// Tree node for one dimension (name and value); its similarity measure is recomputed whenever
+    /// either part changes, so siblings can be matched by content.
+    /// </summary>
+    public class DimensionNode : CloneableTreeNode {
+        private int similarityMeasure;
+        
+        private string name;
+        public DimensionNode(string name, string value) {
             this.name = name;
             this.value = value;
+            
+            UpdateSimilarityMeasure();
         }
 
-        private String name;
-        public String Name
-        {
-            get
-            {
-                return name;
-            }
-            set
-            {
+        public string Name {
+            get { return name; }
+            set {
                 name = value;
+                UpdateSimilarityMeasure();
+            }
+        }
+        private string value;
+
+        public string Value {
+            get { return value; }
+            set {
+                this.value = value;
+                UpdateSimilarityMeasure();
             }
         }
 
-        private String value;
-        public String Value
-        {
-            get
-            {
-                return value;
-            }
-            set
-            {
-                this.value = value;
-            }
+        public override CloneableTreeNode CloneNode() {
+            return new DimensionNode(name, value);
+        }
+
+        public void UpdateSimilarityMeasure() {
+            // The "dimension;" prefix keeps a dimension hash apart from a fact with the same text,
+            // e.g. "fact;3;kg". Equal hashes from different text would still be treated as
+            // similar.
+            similarityMeasure = ("dimension;" + name + ";" + value).GetHashCode();
+        }
+
+        protected override int GetSimilarityMeasure() {
+            return similarityMeasure;
         }
 
         /// <summary>
-        /// The descent stops at a DimensionNode that passes the filter, so only the nearest
-        /// matching dimension nodes are taken at each step; the node itself is returned when none
-        /// match below it.
+        /// Returns the deepest dimension nodes reachable through dimensions that all match the
+        /// profile; a non-matching node cuts off its whole subtree.
         /// </summary>
-        public DimensionNode[] GetDimensionLeavesWithinPreferenceProfile(PreferenceProfile prefs)
-        {
-            var possibleChildDims = this.FindChildren(c => c is DimensionNode && prefs.ContainsPreference(((DimensionNode)c).Name, ((DimensionNode)c).Value)).Select<TreeNode, DimensionNode>(c => ((DimensionNode) c)).ToArray<DimensionNode>();
-            if (!possibleChildDims.Any<DimensionNode>())
-            {
-                return new DimensionNode[] { this };
+        public DimensionNode[] GetDimensionLeavesWithinPreferenceProfile(PreferenceProfile prefs) {
+            var result = new HashSet<DimensionNode>();
+            if (WithinPreferenceProfile(prefs)) {
+                var nextDims = FindChildren(c => c is DimensionNode)
+                    .Select(d => d as DimensionNode);
+
+                // A matching dimension with no dimension children counts as a leaf, even when it
+                // has fact children.
+                if (nextDims.Count() == 0) {
+                    result.Add(this);
+                } else {
+                    foreach (var dim in nextDims) {
+                        foreach (var node in dim.GetDimensionLeavesWithinPreferenceProfile(prefs)) {
+                            result.Add(node);
+                        }
+                    }
+                }
             }
-            else
-            {
-                return possibleChildDims.SelectMany<DimensionNode, DimensionNode>(c => c.GetDimensionLeavesWithinPreferenceProfile(prefs)).ToArray<DimensionNode>();
-            }
+
+            return result.ToArray();
         }
 
-        public override CloneableTreeNode CloneNode()
-        {
-            return new DimensionNode(this.Name, this.Value);
-        }
-
-        protected override int GetSimilarityMeasure()
-        {
-            // Two nodes count as alike when their name and value match, which is how rows with the
-            // same values come to share nodes.
-            return ("dimension;" + name + ";" + value).GetHashCode();
+        public bool WithinPreferenceProfile(PreferenceProfile prefs) {
+            return prefs.ContainsPreference(name, value);
         }
     }
 }

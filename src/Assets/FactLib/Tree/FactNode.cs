@@ -1,74 +1,57 @@
-using System;
-
-namespace Assets.FactLib.Tree
-{
-    public class FactNode : CloneableTreeNode
-    {
-        public FactNode(decimal value, String unit)
-        {
-            this.value = value;
+namespace Assets.FactLib.Tree {
+    /// <summary>
+    /// Leaf-level value with a unit; like DimensionNode, its similarity hash is refreshed on every
+    /// change.
+    /// </summary>
+    public class FactNode : CloneableTreeNode {
+        private int similarityMeasure;
+        
+        private string unit;
+        public FactNode(decimal value, string unit) {
             this.unit = unit;
+            this.value = value;
+            
+            UpdateSimilarityMeasure();
         }
 
+        public string Unit {
+            get { return unit; }
+            set {
+                unit = value;
+                UpdateSimilarityMeasure();
+            }
+        }
         private decimal value;
-        public decimal Value
-        {
-            get
-            {
-                return value;
-            }
-            set
-            {
+
+        public decimal Value {
+            get { return value; }
+            set {
                 this.value = value;
+                UpdateSimilarityMeasure();
             }
         }
 
-        private String unit;
-        public String Unit
-        {
-            get
-            {
-                return unit;
-            }
-            set
-            {
-                this.unit = value;
-            }
-        }
-
-        /// <summary>
-        /// Walks upward from the direct parent and returns the nearest ancestor with this name, or
-        /// null if there is none.
-        /// </summary>
-        public Dimension GetDimension(String dimName)
-        {
-            if(Parent == null)
-            {
-                throw new Exception("The FactNode does not have access to its parent!");
-            }
-            TreeNode cur = Parent;
-            while (cur != null)
-            {
-                DimensionNode dimNode = cur as DimensionNode;
-                if (dimNode != null && dimNode.Name == dimName)
-                {
-                    return new Dimension(dimNode.Name, dimNode.Value);
-                }
-                cur = cur.Parent;
-            }
-            return null;
-        }
-
-        public override CloneableTreeNode CloneNode()
-        {
+        public override CloneableTreeNode CloneNode() {
             return new FactNode(Value, Unit);
         }
 
-        protected override int GetSimilarityMeasure()
-        {
-            // Facts with the same value and unit count as similar even when they sit under
-            // different dimensions.
-            return ("fact;" + value.ToString() + ";" + unit).GetHashCode();
+        private void UpdateSimilarityMeasure() {
+            similarityMeasure = ("fact;" + Value + ";" + Unit).GetHashCode();
+        }
+
+        protected override int GetSimilarityMeasure() {
+            return similarityMeasure;
+        }
+
+        /// <summary>
+        /// Walks up from this node, itself included; if no ancestor has the given name, closestDim
+        /// is null and building the Dimension throws.
+        /// </summary>
+        public Dimension GetDimension(string dimensionName) {
+            var closestDim = FindClosestAncestor((c) => {
+                return c is DimensionNode && ((DimensionNode)c).Name == dimensionName;
+            }) as DimensionNode;
+            return new Dimension(closestDim.Name, closestDim.Value);
         }
     }
 }
