@@ -227,6 +227,7 @@ public class ObstacleManager : MonoBehaviour {
     op.Destroyed += OnDestroyed;
     op.Spawned += OnSpawned;
     op.color = generatedColors[color % colors];
+    factCount++;
 
     return op;
   }
@@ -263,6 +264,9 @@ public class ObstacleManager : MonoBehaviour {
       // Expects the sender to have been registered by BuildSparseLevel. An unknown sender throws
       // KeyNotFoundException.
       lvl.RemoveObject(obstaclesInLevel[sender as ObstacleProperties]);
+      if (obstaclesInLevel[sender as ObstacleProperties] is Levels.FactLevelObject) {
+        factCount--;
+      }
       obstaclesInLevel.Remove(sender as ObstacleProperties);
       // Facts never count towards clearing, so the level is clear once no non-fact obstacles
       // remain.
