@@ -13,13 +13,14 @@ public class LevelTests {
     static readonly Dictionary<int, string> Provinces = new Dictionary<int, string> { { 1, "Utrecht" } };
 
     /// <summary>
-    /// A level of one region with no border, so every object fits wherever the others leave room.
+    /// A level of one region, so every object fits wherever the others leave room; framed, its
+    /// outer cells are region 0, the border.
     /// </summary>
-    static Level OpenLevel(int width, int height, FactSpace fs = null, LevelToFactSpaceLinker linker = null) {
+    static Level OpenLevel(int width, int height, FactSpace fs = null, LevelToFactSpaceLinker linker = null, bool framed = false) {
         var layout = new int[width, height];
         for (int x = 0; x < width; x++) {
             for (int y = 0; y < height; y++) {
-                layout[x, y] = 1;
+                layout[x, y] = framed && (x == 0 || y == 0 || x == width - 1 || y == height - 1) ? 0 : 1;
             }
         }
         return new Level(width, height, Provinces, layout, fs, linker);
@@ -87,6 +88,14 @@ public class LevelTests {
         Assert.Equal(onlyRight.NiceBlockMap(), lvl.NiceBlockMap());
         Assert.Contains(lvl.GetValidCoordinates(left), c => c.X == 4 && c.Y == 4);
         Assert.Equal(right, lvl.Objects.Single());
+
+        // The border cells under a removed object's square stay edges.
+        Level framed = OpenLevel(12, 9, framed: true);
+        string border = framed.NiceBlockMap();
+        var atBorder = new DiamondLevelObject(4, 1, 1, 1, 1);
+        framed.AddObject(atBorder);
+        framed.RemoveObject(atBorder);
+        Assert.Equal(border, framed.NiceBlockMap());
     }
 
     [Fact]

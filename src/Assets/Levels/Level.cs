@@ -87,6 +87,8 @@ namespace Assets.Levels {
             // objects still listed for each cell.
             LevelHelper.ClearOccupierMap(obj, occupierMap, blockStates, objLayout);
             LevelHelper.ClearBlockMap(obj, occupierMap, blockStates, objLayout);
+            // Header 0 cells under the object's square were cleared too; they are edges again.
+            LevelHelper.FillHeader(blockStates, this.headerLayout, 0, BlockState.Edge);
         }
 
         public IEnumerable<DetailedCoordinate> GetValidCoordinates(LevelObject lvlObj) {
