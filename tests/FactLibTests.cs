@@ -43,11 +43,13 @@ public class FactLibTests {
         var invalid = Assert.Throws<Exception>(() => fs.AddPreference("Provincie", "Bayern"));
         Assert.Equal("The selected preference is not valid!", invalid.Message);
 
-        // Whichever dimension varies, the fact stays with the preferred province.
+        // The forced province never varies, also when a draw is retried, and the fact stays with it.
         fs.AddPreference("Provincie", "Zeeland");
         fs.ForceDimension("Provincie", true);
-        for (int i = 0; i < 20; i++) {
-            Assert.Equal("Zeeland", LevelTests.Province(fs.GetRandomFact()));
+        for (int i = 0; i < 60; i++) {
+            Fact f = fs.GetRandomFact();
+            Assert.Equal("Jaar", f.RandomDimensionName);
+            Assert.Equal("Zeeland", LevelTests.Province(f));
         }
 
         // Removing the last value drops the dimension, and with it the force.

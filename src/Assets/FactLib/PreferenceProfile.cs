@@ -112,14 +112,15 @@ namespace Assets.FactLib
         /// <returns>A new PreferenceProfile with preference only for the indicated dimensions</returns>
         public PreferenceProfile CopyPreferenceProfileFor(String[] dimNames)
         {
-            // The forced flags are not copied; copied dimensions start out forced again because
-            // the Preference constructor sets them.
+            // Each copied dimension keeps its forced flag, so a retry from a copy still never
+            // varies a forced dimension.
             PreferenceProfile prof = new PreferenceProfile();
             foreach (String dimName in dimNames)
             {
                 if (this.preferencesPerDim.ContainsKey(dimName))
                 {
                     prof.AddPreferences(dimName, this.GetPreferences(dimName));
+                    prof.ForcePreference(dimName, this.IsForced(dimName));
                 }
             }
 
