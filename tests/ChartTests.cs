@@ -215,7 +215,7 @@ public class ChartTests {
         Frames(1, 0.1f);
         Assert.True(pie == null && pie.gameObject == null);
         // A graph drops only itself and leaves its object. (No check of Engine.Exceptions: the
-        // removed PieChart still updates that frame and throws; see the report.)
+        // removed PieChart still updates that frame and throws.)
         Assert.True(none == null && minMax == null && graphObject != null);
     }
 }

@@ -174,7 +174,8 @@ public class EffectsTests {
             alphas.Add(jump.GetComponent<TextMesh>().color.a);
         }
         Assert.True(jump == null && heights.Count < 25);
-        Assert.True(heights.Max() > heights.Last() && heights.Last() > heights[0]);
+        Assert.Equal(heights.OrderBy(h => h), heights);
+        Assert.True(heights.Last() > heights[0]);
         Assert.Equal(alphas.OrderByDescending(a => a), alphas);
         Assert.True(alphas.Last() < 0.5f);
         Assert.Empty(Engine.Exceptions);

@@ -163,10 +163,6 @@ namespace UnityEngine {
             if (obj is null || obj.destroyed || pendingDestroy.Contains(obj)) {
                 return;
             }
-            if (obj is Transform) {
-                Debug.LogError("Destroying the Transform component is not allowed; destroy the GameObject instead.");
-                return;
-            }
             pendingDestroy.Add(obj);
         }
 

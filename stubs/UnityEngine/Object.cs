@@ -6,12 +6,6 @@ using System.Collections.Generic;
 using System.Reflection;
 
 namespace UnityEngine {
-    /// <summary>
-    /// Marks a non-public script field whose value Instantiate copies, like a public one.
-    /// </summary>
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
-
     public class Object {
         [NonSerialized] string objectName = "";
         [NonSerialized] internal bool destroyed;
@@ -63,15 +57,12 @@ namespace UnityEngine {
 
         /// <summary>
         /// Each component of the copy is a fresh instance (field initializers run) given the
-        /// original's public and [SerializeField] field values (every field of the engine's own
-        /// components, but none marked [NonSerialized]). Lists and arrays are copied; references to
-        /// objects inside the copied hierarchy point at their copies. The copy sits at the root, at
-        /// the original's world position and rotation (or the given ones), and is awake at once.
+        /// original's public field values (every field of the engine's own components, but none
+        /// marked [NonSerialized]). Lists and arrays are copied; references to objects inside the
+        /// copied hierarchy point at their copies. The copy sits at the root, at the original's
+        /// world position and rotation (or the given ones), and is awake at once.
         /// </summary>
         static Object Copy(Object original, Vector3? position, Quaternion? rotation) {
-            if (IsNull(original)) {
-                throw new ArgumentException("The Object you want to instantiate is null.");
-            }
             if (original is Material material) {
                 return new Material(material) { name = material.name + "(Clone)" };
             }
@@ -120,7 +111,7 @@ namespace UnityEngine {
                     if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly) {
                         continue;
                     }
-                    if (!engine && !f.IsPublic && !f.IsDefined(typeof(SerializeField))) {
+                    if (!engine && !f.IsPublic) {
                         continue;
                     }
                     f.SetValue(to, CopyValue(f.GetValue(from), map));

@@ -114,18 +114,9 @@ namespace UnityEngine {
             set { verts = (Vector3[])value.Clone(); }
         }
 
-        /// <summary>
-        /// Must be as long as vertices; otherwise an error is logged and nothing changes.
-        /// </summary>
         public Vector2[] uv {
             get { return (Vector2[])uvs.Clone(); }
-            set {
-                if (value.Length != verts.Length) {
-                    Debug.LogError("Mesh.uv is out of bounds. The supplied array needs to be the same size as the Mesh.vertices array.");
-                    return;
-                }
-                uvs = (Vector2[])value.Clone();
-            }
+            set { uvs = (Vector2[])value.Clone(); }
         }
 
         /// <summary>
@@ -133,11 +124,7 @@ namespace UnityEngine {
         /// </summary>
         public int[] triangles {
             get { return subMeshes.SelectMany(t => t).ToArray(); }
-            set {
-                if (Valid(value)) {
-                    subMeshes = new List<int[]> { (int[])value.Clone() };
-                }
-            }
+            set { subMeshes = new List<int[]> { (int[])value.Clone() }; }
         }
 
         /// <summary>
@@ -155,30 +142,8 @@ namespace UnityEngine {
             }
         }
 
-        /// <summary>
-        /// Logs an error and changes nothing for a submesh out of range, a count not a multiple
-        /// of 3, or an index beyond the vertices.
-        /// </summary>
         public void SetTriangles(int[] triangles, int submesh) {
-            if (submesh < 0 || submesh >= subMeshes.Count) {
-                Debug.LogError("Failed setting triangles. Submesh index is out of bounds.");
-                return;
-            }
-            if (Valid(triangles)) {
-                subMeshes[submesh] = (int[])triangles.Clone();
-            }
-        }
-
-        bool Valid(int[] triangles) {
-            if (triangles.Length % 3 != 0) {
-                Debug.LogError("Failed setting triangles. The number of supplied triangle indices must be a multiple of 3.");
-                return false;
-            }
-            if (triangles.Any(i => i < 0 || i >= verts.Length)) {
-                Debug.LogError("Failed setting triangles. Some indices are referencing out of bounds vertices.");
-                return false;
-            }
-            return true;
+            subMeshes[submesh] = (int[])triangles.Clone();
         }
 
         // Nothing is drawn, so there are no normals or render bounds to keep.

@@ -9,8 +9,7 @@ namespace UnityEngine {
         /// <summary>
         /// A TextAsset with the text of the file at path (without its extension, any extension
         /// matches) under the Resources folder in the program's directory
-        /// (AppContext.BaseDirectory); null when there is none. An exact match wins over one that
-        /// differs only in case; .meta files are skipped.
+        /// (AppContext.BaseDirectory); null when there is none.
         /// </summary>
         public static Object Load(string path) {
             string root = Path.Combine(AppContext.BaseDirectory, "Resources");
@@ -18,22 +17,14 @@ namespace UnityEngine {
                 return null;
             }
             string wanted = path.Replace('\\', '/').Trim('/');
-            string exact = null, caseless = null;
+            string found = null;
             foreach (string file in Directory.EnumerateFiles(root, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal)) {
                 string relative = Path.GetRelativePath(root, file).Replace('\\', '/');
-                if (relative.EndsWith(".meta", StringComparison.OrdinalIgnoreCase)) {
-                    continue;
-                }
-                string name = relative.Substring(0, relative.Length - Path.GetExtension(relative).Length);
-                if (name == wanted) {
-                    exact = file;
+                if (relative.Substring(0, relative.Length - Path.GetExtension(relative).Length) == wanted) {
+                    found = file;
                     break;
                 }
-                if (caseless == null && string.Equals(name, wanted, StringComparison.OrdinalIgnoreCase)) {
-                    caseless = file;
-                }
             }
-            string found = exact ?? caseless;
             return found == null ? null : new TextAsset(Path.GetFileNameWithoutExtension(found), File.ReadAllText(found));
         }
     }

@@ -57,12 +57,6 @@ namespace UnityEngine {
         public Transform parent {
             get { return parentTransform; }
             set {
-                for (Transform t = value; !(t is null); t = t.parentTransform) {
-                    if (ReferenceEquals(t, this)) {
-                        Debug.LogError("A transform cannot become a child of itself or of its children.");
-                        return;
-                    }
-                }
                 Vector3 pos = position, scale = lossyScale;
                 Quaternion rot = rotation;
                 SetParentKeepLocal(value);
