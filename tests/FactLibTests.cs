@@ -67,6 +67,11 @@ public class FactLibTests {
         copy.TrimPreferenceProfile(1, new Random(1));
         Assert.Single(copy.GetPreferences("Provincie"));
         Assert.Equal(2, prefs.GetPreferences("Provincie").Length);
+        var three = new PreferenceProfile();
+        three.AddPreferences("Provincie", new[] { "Utrecht", "Limburg", "Zeeland" });
+        three.TrimPreferenceProfile(2, new Random(1));
+        Assert.Equal(2, three.GetPreferences("Provincie").Length);
+        Assert.True(new Preference("Jaar", true).ForcePreference);
 
         fs.ApplyPreferences(copy);
         string kept = copy.GetPreferences("Provincie")[0];
@@ -125,6 +130,13 @@ public class FactLibTests {
         Assert.NotSame(fact, clonedFact);
         Assert.Equal(12m, clonedFact.Value);
         Assert.Equal("2012", clonedFact.GetDimension("Jaar").Value);
+
+        // A node given another parent leaves the old one.
+        var limburg = new DimensionNode("Provincie", "Limburg");
+        year.Parent = limburg;
+        Assert.False(utrecht.Contains(year));
+        Assert.Null(utrecht.FindChildSimilarTo(year));
+        Assert.True(limburg.Contains(year));
 
         Assert.True(root.IsRoot);
         Assert.Throws<Exception>(() => root.Parent = utrecht);

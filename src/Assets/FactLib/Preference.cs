@@ -11,7 +11,7 @@ namespace Assets.FactLib
         private bool forcePreference;
 
         /// <summary>
-        /// The loop walks the new empty set and adds nothing; both arguments are ignored, and every
+        /// The loop walks the new empty set and adds nothing; forcePreference sets whether the
         /// preference begins forced.
         /// </summary>
         public Preference(String dimension, bool forcePreference)
@@ -22,7 +22,7 @@ namespace Assets.FactLib
             {
                 values.Add(value);
             }
-            forcePreference = true;
+            this.forcePreference = forcePreference;
         }
 
         

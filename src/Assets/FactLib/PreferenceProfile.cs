@@ -14,8 +14,7 @@ namespace Assets.FactLib
         }
 
         /// <summary>
-        /// This creates the entry, so the dimension reports as forced from then on until
-        /// ForcePreference turns that off.
+        /// This creates the entry unforced; ForcePreference turns forcing on.
         /// </summary>
         public void AddPreference(String dimName, String value)
         {
@@ -137,9 +136,13 @@ namespace Assets.FactLib
                 if (curPref.Count > maxPreferencesPerDimension)
                 {
                     String[] prefs = curPref.GetValues();
-                    String randomVal = prefs[randomizer.Next(0, prefs.Length)];
                     curPref.ResetPreference();
-                    curPref.Add(randomVal);
+                    // Random values are kept until the maximum is reached.
+                    while (curPref.Count < maxPreferencesPerDimension)
+                    {
+                        String randomVal = prefs[randomizer.Next(0, prefs.Length)];
+                        curPref.Add(randomVal);
+                    }
                 }
             }
         }

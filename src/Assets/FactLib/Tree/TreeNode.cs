@@ -22,8 +22,12 @@ namespace Assets.FactLib.Tree {
             get { return parent; }
             set {
                 // The field is set before AddChild runs, so the check in AddChild sees this parent
-                // and the two setters stop calling each other.
+                // and the two setters stop calling each other; the old parent lets go of the node.
+                var oldParent = parent;
                 parent = value;
+                if (oldParent != null && oldParent != value && oldParent.Contains(this)) {
+                    oldParent.RemoveChild(this);
+                }
                 if (value != null) {
                     value.AddChild(this);
                 }
