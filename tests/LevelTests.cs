@@ -66,6 +66,9 @@ public class LevelTests {
         Level limburg = LevelHelper.GenerateLevel(Map, Facts, prefs);
         Assert.All(limburg.Objects.OfType<FactLevelObject>(), f => Assert.Equal("Limburg", Province(f.Fact)));
 
+        // A map file that ends with a newline has no extra row.
+        Assert.Equal(5, LevelHelper.GenerateLevel("csv/Levels/newline", Facts, Linker).Height);
+
         var missing = Assert.Throws<Exception>(() => LevelHelper.GenerateLevel("csv/Levels/missing", Facts, Linker));
         Assert.Equal("The asset was not found or is not the correct format", missing.Message);
     }
@@ -127,6 +130,23 @@ public class LevelTests {
         Assert.NotEmpty(besideFirst);
         Assert.Null(lvl.AddFact(3, besideFirst, true));
         Assert.NotNull(lvl.AddFact(3, lvl.GetValidCoordinates(layout).Where(c => c.X == 28), true));
+    }
+
+    [Fact]
+    public void FactsAndDiamondsGoToAnyOfTheirCandidates() {
+        var fs = new FactSpace(Facts);
+        var linker = new LevelToFactSpaceLinker(Linker);
+        var factXs = new HashSet<int>();
+        var diamondXs = new HashSet<int>();
+        for (int i = 0; i < 30; i++) {
+            Level lvl = OpenLevel(60, 25, fs, linker);
+            factXs.Add(lvl.AddFact(3, lvl.GetValidCoordinates(FactLevelObject.GetObjectLayout(3))
+                .Where(c => c.Y == 12 && (c.X == 10 || c.X == 40))).XCoord);
+            diamondXs.Add(lvl.AddDiamond(1, lvl.GetValidCoordinates(DiamondLevelObject.GetObjectLayout(1))
+                .Where(c => c.Y == 3 && (c.X == 4 || c.X == 8))).XCoord);
+        }
+        Assert.Equal(2, factXs.Count);
+        Assert.Equal(2, diamondXs.Count);
     }
 
     [Fact]

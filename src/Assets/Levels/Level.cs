@@ -156,7 +156,7 @@ namespace Assets.Levels {
             }
 
             // Pick a random coordinate/header and fetch a fact from our generator
-            var chosen = potentialNewHeaders.Skip(UnityEngine.Random.Range(0, potentialNewHeaders.Count() - 1)).Take(1).First();
+            var chosen = potentialNewHeaders.Skip(UnityEngine.Random.Range(0, potentialNewHeaders.Count())).Take(1).First();
             var dimPref = factLinker.FindPreferencesForHeader(headers[chosen.Header]);
             var fact = factGenerator.GetRandomFact(dimPref);
             
@@ -188,7 +188,7 @@ namespace Assets.Levels {
                              select e;
 
             // Pick one at random
-            var chosen = topOptions.Skip(UnityEngine.Random.Range(0, topOptions.Count() - 1)).First();
+            var chosen = topOptions.Skip(UnityEngine.Random.Range(0, topOptions.Count())).First();
 
             // Add it to the level
             var newDiamond = new DiamondLevelObject(chosen.X, chosen.Y, size, chosen.Header, chosen.Header);
@@ -201,7 +201,7 @@ namespace Assets.Levels {
             return BlockStateHelper.GetMapString(blockStates);
         }
 
-        public string ToString() {
+        public override string ToString() {
             return "{Level: "+string.Join(Environment.NewLine, levelObjects.Select(l => l.ToString()).ToArray())+"}";
         }
     }

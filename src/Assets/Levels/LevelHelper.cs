@@ -72,16 +72,14 @@ namespace Assets.Levels
 
             var levelFile = new LevelFile();
             levelFile.Headers = new Dictionary<int, string>();
-            // Only '\n' is split on, so a trailing '\r' stays on the last field. A final empty
-            // line would reach int.Parse and throw.
+            // Only '\n' is split on, so a trailing '\r' stays on the last field. Blank lines, such
+            // as the one after a final newline, are skipped and count as no map row.
             var csvLines = source.text.Split('\n');
 
             foreach (var line in csvLines)
             {
                 var NewWords = line.Split(',');
-                // String.Split always returns at least one element, so this skip never fires for
-                // an empty line.
-                if (!NewWords.Any()) continue;
+                if (line.Trim().Length == 0) continue;
                 // Header lines are detected by the quoted first field "h". Every other line is
                 // read as a map row.
                 if (NewWords[0] == "\"h\"")
@@ -97,7 +95,7 @@ namespace Assets.Levels
                         // must come before map rows. The width comes from the first map row, and a
                         // longer later row overflows the array.
                         levelFile.Map =
-                            new int[NewWords.Length, csvLines.Length - levelFile.Headers.Count()];
+                            new int[NewWords.Length, csvLines.Count(l => l.Trim().Length > 0) - levelFile.Headers.Count()];
                     }
 
                     for (int i = 0; i < NewWords.Length; i++)
@@ -185,11 +183,11 @@ namespace Assets.Levels
             {
                 // Picks a size by walking the weights from size 1 upward until the cumulative sum
                 // reaches the draw. For example, a draw of 0.7 passes 0.48 and stops at 0.98,
-                // which gives size 2.
+                // which gives size 2; a draw of 0 still takes the first weight, size 1.
                 var randomNr = UnityEngine.Random.Range(0f, 1f);
                 var number = 0.0;
                 var diamondIndex = 0;
-                while (number < randomNr)
+                while (number < randomNr || diamondIndex == 0)
                 {
                     number += DIAMOND_FILLRATE[diamondIndex++];
                 }
