@@ -258,6 +258,8 @@ public abstract class BasePie : MonoBehaviour {
     m.RecalculateNormals();
     m.RecalculateBounds();
     m.Optimize();
+    // The mesh of the previous build goes with it.
+    Destroy(mf.mesh);
     mf.mesh = m;
     mr.materials = materials;
   }

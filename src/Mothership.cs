@@ -16,6 +16,8 @@ public class Mothership : MonoBehaviour {
 	
 	
 	private Vector3 originalScale;
+	// Presses seen by Update, held for the next physics step, which may come in a later frame.
+	private bool killPressed, pullPressed;
 	
 	// Use this for initialization
 	void Start () {
@@ -38,6 +40,8 @@ public class Mothership : MonoBehaviour {
 		Vector3 pos = transform.position;
 		transform.position = new Vector3(hit.x,pos.y,pos.z);
 		
+		killPressed |= Input.GetKeyDown(KeyCode.Space);
+		pullPressed |= Input.GetMouseButtonDown(0);
 	}
 	
 	
@@ -48,7 +52,7 @@ public class Mothership : MonoBehaviour {
 		// Cleared every step and set again only while the left button pulls with energy available.
 		cursor.puller.NotPulling();
 		
-		if(Input.GetKeyDown(KeyCode.Space) ){
+		if(killPressed){
 			Game.get().health = 0;
 			Game.get().KillPlayer();
 		}
@@ -79,9 +83,9 @@ public class Mothership : MonoBehaviour {
 			if(cursor.energy.Available()){
 				cursor.energy.Use();
 				cursor.puller.Pulling();
-				// Reversing is tried only on the press frame and only with more than
-				// reverseEnergyCost in stock.
-				if(Input.GetMouseButtonDown(0) && cursor.energy.Current > reverseEnergyCost && ship.TryReversing(hit)){
+				// Reversing is tried only on the first step after a press and only with more
+				// than reverseEnergyCost in stock.
+				if(pullPressed && cursor.energy.Current > reverseEnergyCost && ship.TryReversing(hit)){
 					cursor.energy.Consume(reverseEnergyCost);
 				}
 				ship.Pull(hit);
@@ -100,6 +104,8 @@ public class Mothership : MonoBehaviour {
 		// Halfway blend toward the current position each physics step, so avgPreviousPosition
 		// trails the mouse and CurrentSpeed reflects recent motion.
 		avgPreviousPosition = avgPreviousPosition * 0.5f + transform.position * 0.5f;
+		killPressed = false;
+		pullPressed = false;
 
 		
 	}

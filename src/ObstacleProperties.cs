@@ -311,12 +311,12 @@ public class ObstacleProperties : MonoBehaviour {
         }
       }
 
-      float pastSign = Mathf.Sign(animTime);
+      bool waiting = animTime <= 0;
 
       animTime += Time.deltaTime;
 
       // The pop sound plays on the frame the delay ends and the animation time turns positive.
-      if (pastSign != Mathf.Sign(animTime)) {
+      if (waiting && animTime > 0) {
         if (poppingOut) {
           SoundManager.get().PlayPitchyRandom(popoutSounds, true);
         }

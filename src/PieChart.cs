@@ -191,6 +191,10 @@ public class PieChart : BasePie {
 			// The sum covers only revealed slots, since unrevealed slots stay at zero; with only
 			// 'Me' revealed, meProgress is 1 once it converges.
 			var sum = currentValues.Sum () ;
+			// With every revealed value zero the wedges are empty, not NaN.
+			if ( sum == 0f ) {
+				sum = 1f ;
+			}
 			var meProgress = currentValues[0] / sum ;
 			var minProgress = currentValues[1] / sum ;
 			var maxProgress = currentValues[2] / sum ;
@@ -315,6 +319,12 @@ public class PieChart : BasePie {
 		if ( current >= 3 ) {
 			currentValues[2] += (targetValues[2] - currentValues[2]) * convergeSpeed * Time.deltaTime ;
 		}
+		// The float easing can stall just short of a target, so a slot this close takes it.
+		for ( int i = 0 ; i < currentValues.Count && i < current ; i++ ) {
+			if ( Mathf.Abs ( targetValues[i] - currentValues[i] ) <= targetValues[i] * 0.0001f ) {
+				currentValues[i] = targetValues[i] ;
+			}
+		}
 		
 		// deathTimer is only set once all slots are revealed; once it goes below zero the check
 		// fails, so PopOut runs a single time.
@@ -331,7 +341,9 @@ public class PieChart : BasePie {
 	
 	protected override void OnDestroyed(object sender, System.EventArgs e)
 	{
-		
+		foreach ( Material m in new [] { matMe, matMin, matMax, matInactive } ) {
+			Destroy ( m ) ;
+		}
 	}
 	
 	protected override void OnHit(object sender, System.EventArgs e)

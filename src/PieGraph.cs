@@ -184,7 +184,11 @@ public class PieGraph : BasePie {
 	/// </summary>
 	void Increase () {
 	
-		current++ ;
+		// current stops at the count until the payout, so hits while the last point still
+		// converges cannot skip it.
+		if ( current < xValues.Count ) {
+			current++ ;
+		}
 	
 		if ( currentX.Count < xValues.Count ) {
 			var lastX = currentX.Count > 0 ? currentX.Last () : 0f ;
@@ -227,7 +231,9 @@ public class PieGraph : BasePie {
 	
 	protected override void OnDestroyed(object sender, System.EventArgs e)
 	{
-		
+		foreach ( Material m in new [] { inactive, background1, background2, slice1, slice2, divider, center } ) {
+			Destroy ( m ) ;
+		}
 	}
 	
 	protected override void OnHit(object sender, System.EventArgs e)
@@ -281,7 +287,7 @@ public class PieGraph : BasePie {
 				}
 				
 				// setting text values ...
-				rangeText.GetComponent<TextMesh>().text = "<i>" + FormatX ( currentX.Last () ) + " - " + FormatX ( currentX.First ())  + "</i>";
+				rangeText.GetComponent<TextMesh>().text = "<i>" + FormatX ( currentX.First () ) + " - " + FormatX ( currentX.Last ())  + "</i>";
 				minText.GetComponent<TextMesh>().text = string.Empty + FormatY ( currentY.Min () ) + (f.Unit.Length <= 4 ? f.Unit : string.Empty );
 				maxText.GetComponent<TextMesh>().text = string.Empty + FormatY ( currentY.Max () ) + (f.Unit.Length <= 4 ? f.Unit : string.Empty);
 						

@@ -129,8 +129,8 @@ public class Score : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		// Displayed score eases toward the real total by a fraction convergeSpeed * deltaTime per
-		// frame.
-		current += (points-current)*convergeSpeed*Time.deltaTime;
+		// frame, at most the whole gap.
+		current += (points-current)*Mathf.Min(1,convergeSpeed*Time.deltaTime);
 	
 		textPoints.text = string.Format("{0:n0}", Mathf.Round(current));
 		textMultiplier.text = multiplier+"x";

@@ -183,8 +183,9 @@ public class SpaceShip : MonoBehaviour {
 		RaycastHit2D[] rightHits = Physics2D.LinecastAll(right, right + shipSpeed * 100);
 		
 		
-		// With no hit on either edge the method returns early, skipping the avgDummy update and
-		// audio below.
+		avgDummy = actualDummy;
+		
+		// With no hit on either edge the method returns early, skipping the target and audio below.
 		if(leftHits.Length == 0){
 			return;
 		}
@@ -206,8 +207,6 @@ public class SpaceShip : MonoBehaviour {
 		}else{
 			target.Reposition(V.v3(hit1.point)-sideOffset);
 		}
-		
-		avgDummy = actualDummy;
 		
 		
 		

@@ -12,6 +12,7 @@ public class TextFrame : MonoBehaviour {
 	public Material material;
 
 	Bounds current;
+	Mesh frameMesh;
 
 	public float cutOffSize=1;
 
@@ -65,7 +66,12 @@ public class TextFrame : MonoBehaviour {
 			Vector3 cutOffDown=Vector3.down*cutOff;
 			Vector3 cutOffRight=Vector3.right*cutOff;
 	
+			// The last rebuild's mesh goes, also when the filter has already let go of it.
+			if(frameMesh!=null){
+				Destroy(frameMesh);
+			}
 			Mesh m=new Mesh();
+			frameMesh=m;
 			
 			Vector3[] vertices=new Vector3[3*4];
 			Vector2[] uv=new Vector2[3*4];

@@ -22,12 +22,12 @@ public class ChartTests {
         throw new InvalidOperationException("no fact of that kind");
     }
 
-    // A series of `count` years, for what the shipped table (five years) cannot show.
-    static Fact Series(int count) {
+    // A series of `count` years from `first`, for what the shipped table (five years) cannot show.
+    static Fact Series(int count, int first = 2000) {
         var root = new CategoryNode("Weer");
         var facts = new List<FactNode>();
         for (int i = 0; i < count; i++) {
-            var year = new DimensionNode("Jaar", (2000 + i).ToString()) { Parent = root };
+            var year = new DimensionNode("Jaar", (first + i).ToString()) { Parent = root };
             facts.Add(new FactNode(10 + i % 4, "mm") { Parent = year });
         }
         return new Fact(root, facts, new[] { new Dimension("Provincie", "Zeeland") }, "Jaar", true);
@@ -112,6 +112,7 @@ public class ChartTests {
             new[] { pie.unitText, pie.yearText, pie.categoryText }.Select(Text));
         Assert.False(pie.categoryText.activeSelf || pie.meIndicator.activeSelf);
         Assert.Equal(new[] { pie.matInactive }, Materials(pie));
+        Mesh first = pie.GetComponent<MeshFilter>().mesh;
         Assert.Equal(pie.GetComponent<ObstacleProperties>().color, pie.matMe.color);
         Assert.Equal(3, new[] { pie.matMe.color, pie.matMin.color, pie.matMax.color }.Distinct().Count());
 
@@ -121,6 +122,7 @@ public class ChartTests {
         decimal[] expected = { parts[1].Value, parts[0].Value, parts[2].Value };
         for (int hit = 1; hit <= 3; hit++) {
             Hit(dummy, pie);
+            Assert.True(first == null);
             Assert.True(indicators[hit - 1].activeSelf && pie.categoryText.activeSelf);
             Assert.Equal(wedges.Take(hit), Materials(pie).Where(m => m != pie.matInactive));
             Assert.Equal(Materials(pie).Length, Submeshes(pie));
@@ -203,6 +205,15 @@ public class ChartTests {
         Assert.EndsWith("mm", Text(graph.maxText));
         Hit(dummy, graph, 2);
         Assert.Equal(graph.pointsOnFull, Coins());
+
+        // Hits that come faster than the newest point converges still end in the payout.
+        PieGraph quick = Graph(Series(5, 1));
+        Frames(1, 0.1f);
+        for (int hit = 0; hit < 6; hit++) {
+            Hit(dummy, quick, 2);
+        }
+        Frames(20, 0.1f);
+        Assert.Equal(2 * graph.pointsOnFull, Coins());
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -160,6 +160,7 @@ public class EffectsTests {
         text.SetActive(true);
         Engine.Frame(0.05f);
         Assert.True(frame.GetComponent<MeshFilter>().mesh.vertices.Max(v => v.x) > corners.Max(v => v.x));
+        Assert.True(mesh == null);
         UnityEngine.Object.Destroy(text);
         Frames(2, 0.05f);
         Assert.True(frame == null);

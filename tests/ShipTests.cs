@@ -62,10 +62,17 @@ public class ShipTests {
         Frames(3);
         Assert.InRange(Time.timeScale, slow + 0.01f, 1);
 
+        // Where the aim rays meet nothing, the ship still follows its dummy.
+        s.dummy.transform.position = new Vector3(1000, 20, 0);
+        body.velocity = new Vector2(50, 0);
+        Frames(15);
+        Assert.InRange(Vector3.Distance(ship.spaceShip.transform.position, s.dummy.transform.position), 0, 10);
+
         int over = 0;
         s.game.GameOver += (o, e) => over++;
+        // Update sees the press and the next physics step acts on it, once.
         Input.SetKey(KeyCode.Space, true);
-        Frames(1);
+        Frames(2);
         Assert.Equal(1, over);
         Assert.Equal(0, Game.Health);
         Assert.False(s.dummy.collider2D.enabled);
