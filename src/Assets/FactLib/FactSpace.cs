@@ -157,14 +157,13 @@ namespace Assets.FactLib
             }
             else
             {
-                // The order is ascending, so First is the smallest value and Last the largest,
-                // despite the variable names.
-                var descendingOrderedFacts = possibleFacts.OrderBy<FactNode, decimal>(f => f.Value);
-                FactNode maxVal = descendingOrderedFacts.First<FactNode>();
-                FactNode minVal = descendingOrderedFacts.Last<FactNode>();
+                // The order is ascending, so First is the smallest value and Last the largest.
+                var ascendingOrderedFacts = possibleFacts.OrderBy<FactNode, decimal>(f => f.Value);
+                FactNode minVal = ascendingOrderedFacts.First<FactNode>();
+                FactNode maxVal = ascendingOrderedFacts.Last<FactNode>();
                 // The middle fact must satisfy the player's own preference for the random
                 // dimension; with no such preference every fact qualifies.
-                FactNode[] possibleMedVals = descendingOrderedFacts.Where<FactNode>(c => prefs.ContainsPreference(randomDim, c.GetDimension(randomDim).Value)).ToArray<FactNode>();
+                FactNode[] possibleMedVals = ascendingOrderedFacts.Where<FactNode>(c => prefs.ContainsPreference(randomDim, c.GetDimension(randomDim).Value)).ToArray<FactNode>();
                 if (!possibleMedVals.Any<FactNode>())
                 {
                     return GetRandomFact(origPreferences);
@@ -173,7 +172,7 @@ namespace Assets.FactLib
                 FactNode medVal = possibleMedVals[rnd.Next(0, possibleMedVals.Count())];
                 // The middle fact may be the same node as the minimum or maximum, so the list can
                 // hold duplicates.
-                selectedFacts = new List<FactNode>() { maxVal, minVal, medVal };
+                selectedFacts = new List<FactNode>() { minVal, maxVal, medVal };
             }
 
             
@@ -233,8 +232,8 @@ namespace Assets.FactLib
                 //Indicates if the current line is the first line in the file
                 bool firstLine = true;
 
-                //Indicates the amount of categories that are available
-                int categories = 0;
+                //Indicates the amount of dimension columns, which come before the data columns
+                int dimensionCount = 0;
 
                 //Dimensions found in the csv file
                 String[] dimensions = null;
@@ -248,28 +247,27 @@ namespace Assets.FactLib
                 while (csv.ReadNextRecord())
                 {
                     //Create a node for every dimension node
-                    String[] dims = new String[categories];
+                    String[] dims = new String[dimensionCount];
                     for (int i = 0; i < csv.FieldCount; i++)
                     {
-                        bool columnEmpty = false;
+                        bool cellFilled = false;
                         //Categories
                         string curString = csv[i];
                         if (state == State.ReadingHeaders)
                         {
-                            // The name is inverted: the flag is true when the cell has text. A
-                            // filled first cell on a later header row ends the header block.
-                            columnEmpty |= !curString.IsNullOrEmpty();
+                            // A filled first cell on a later header row ends the header block.
+                            cellFilled |= !curString.IsNullOrEmpty();
                             //Check if we can read the dimensions for the next section
-                            if (columnEmpty && i == 0)
+                            if (cellFilled && i == 0)
                             {
                                 state = State.ReadingDimensions;
                             }
 
                             // The first row only counts its leading blank cells; that count is
                             // both the number of dimension columns and the first data column.
-                            if (!columnEmpty && firstLine)
+                            if (!cellFilled && firstLine)
                             {
-                                categories += 1;
+                                dimensionCount += 1;
                             }
                             else
                             {
@@ -291,7 +289,7 @@ namespace Assets.FactLib
                         {
                             // Reaching the first data column on the dimension row switches to
                             // units, so the rest of that same row is read as units.
-                            if (i == categories)
+                            if (i == dimensionCount)
                             {
                                 state = State.ReadingUnits;
                             }
@@ -305,11 +303,11 @@ namespace Assets.FactLib
                         }
                         if (state == State.ReadingUnits)
                         {
-                            units[i - categories] = curString;
+                            units[i - dimensionCount] = curString;
                         }
                         if (state == State.ReadingData)
                         {
-                            if (i < categories)
+                            if (i < dimensionCount)
                             {
                                 dims[i] = curString;
                                 dimensionsAndValues[dimensions[i]].Add(curString);
@@ -327,7 +325,7 @@ namespace Assets.FactLib
                                         CategoryNode rootCat = rootCategories[i];
                                         // Every dimension column of the row is used, so each
                                         // fact's path has one node per dimension, in column order.
-                                        AddFact(value, units[i - categories], dimensions, dims, rootCat);
+                                        AddFact(value, units[i - dimensionCount], dimensions, dims, rootCat);
                                     }
                                     else
                                     {
@@ -345,8 +343,8 @@ namespace Assets.FactLib
                         case State.ReadingHeaders:
                             if (firstLine)
                             {
-                                dimensions = new String[categories];
-                                units = new String[csv.FieldCount - categories];
+                                dimensions = new String[dimensionCount];
+                                units = new String[csv.FieldCount - dimensionCount];
                             }
                             break;
                         case State.ReadingDimensions:
