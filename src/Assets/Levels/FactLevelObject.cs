@@ -25,7 +25,6 @@ namespace Assets.Levels {
         /// </summary>
         public static BlockState[,] GetObjectLayout(int size) {
             var layout = new BlockState[(size + 1) * 2 - 1, (size + 1) * 2 - 1];
-            double midpoint = size;
 
             for (int i = 0; i < layout.GetLength(0); i++) {
                 for (int j = 0; j < layout.GetLength(1); j++) {

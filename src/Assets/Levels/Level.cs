@@ -118,24 +118,24 @@ namespace Assets.Levels {
         public FactLevelObject AddFact(int size, IEnumerable<DetailedCoordinate> potentialPositions,
                                         bool allowDoubles = false) {
 
-            var add = new List<DetailedCoordinate>();
+            var clearPositions = new List<DetailedCoordinate>();
             foreach (var co in potentialPositions) {
-                bool neighbourhhoodClear = false;
+                bool neighbourhoodTaken = false;
                 foreach (var other in from v in levelObjects where v is FactLevelObject select v as FactLevelObject) {
-                    neighbourhhoodClear |=
+                    neighbourhoodTaken |=
                         co.X + size + 1 >= other.LeftBoundary &&
                         co.X - size - 1 <= other.RightBoundary &&
                         co.Y - size <= other.TopBoundary + (2 * (other.Size + 1) - 1) &&
                         !(co.Y + ((2 * (size + 1) - 1)) < other.BottomBoundary - other.Size);
                 }
 
-                // Only positions whose flag ends false are kept, and with no fact objects yet
-                // every position is kept.
-                if (!neighbourhhoodClear) {
-                    add.Add(co);
+                // Only positions near no fact object are kept, and with no fact objects yet every
+                // position is kept.
+                if (!neighbourhoodTaken) {
+                    clearPositions.Add(co);
                 }
             }
-            potentialPositions = add;
+            potentialPositions = clearPositions;
 
             potentialPositions = GetValidCoordinates(FactLevelObject.GetObjectLayout(size),
                 potentialPositions.OfType<Coordinate>());

@@ -68,7 +68,7 @@ namespace Assets.Levels
         //Read a levelFile from the given textasset: header lines and map lines
         private static LevelFile ReadFile(TextAsset source)
         {
-            int horizontalIndex = 0;
+            int rowIndex = 0;
 
             var levelFile = new LevelFile();
             levelFile.Headers = new Dictionary<int, string>();
@@ -78,13 +78,13 @@ namespace Assets.Levels
 
             foreach (var line in csvLines)
             {
-                var NewWords = line.Split(',');
+                var words = line.Split(',');
                 if (line.Trim().Length == 0) continue;
                 // Header lines are detected by the quoted first field "h". Every other line is
                 // read as a map row.
-                if (NewWords[0] == "\"h\"")
+                if (words[0] == "\"h\"")
                 {
-                    var head = ParseHeader(NewWords);
+                    var head = ParseHeader(words);
                     levelFile.Headers.Add(head.Key, head.Value);
                 }
                 else
@@ -95,17 +95,17 @@ namespace Assets.Levels
                         // must come before map rows. The width comes from the first map row, and a
                         // longer later row overflows the array.
                         levelFile.Map =
-                            new int[NewWords.Length, csvLines.Count(l => l.Trim().Length > 0) - levelFile.Headers.Count()];
+                            new int[words.Length, csvLines.Count(l => l.Trim().Length > 0) - levelFile.Headers.Count()];
                     }
 
-                    for (int i = 0; i < NewWords.Length; i++)
+                    for (int i = 0; i < words.Length; i++)
                     {
                         // Each CSV line is one y row: the field index becomes x and the line count
                         // becomes y.
-                        levelFile.Map[i, horizontalIndex] = int.Parse(NewWords[i]);
+                        levelFile.Map[i, rowIndex] = int.Parse(words[i]);
                     }
 
-                    horizontalIndex++;
+                    rowIndex++;
                 }
             }
             return levelFile;
@@ -117,9 +117,9 @@ namespace Assets.Levels
             // Header fields are taken positionally as "h",index,text, with quotes stripped. A
             // duplicate index throws in Dictionary.Add.
             var index = int.Parse(words[1].Replace("\"", string.Empty));
-            var kerneltext = words[2].Replace("\"", string.Empty);
+            var text = words[2].Replace("\"", string.Empty);
 
-            return new KeyValuePair<int, string>(index, kerneltext);
+            return new KeyValuePair<int, string>(index, text);
         }
 
         private static Level GenerateLevel(LevelFile levelFile, FactSpace factSpace, LevelToFactSpaceLinker link)
@@ -151,7 +151,7 @@ namespace Assets.Levels
 
         private static void FillWithDiamonds(Level lvl)
         {
-            var numberOfDiamonds = DIAMOND_FILLRATE.Length;
+            var diamondSizes = DIAMOND_FILLRATE.Length;
             var diamondCoords = new Dictionary<int, IEnumerable<DetailedCoordinate>>();
 
             var diamondMaps = new Dictionary<int, BlockState[,]>();
@@ -171,7 +171,7 @@ namespace Assets.Levels
             }
 
             //Fill out the maps and the valid places for each type of diamond level object.
-            for (int i = 1; i <= numberOfDiamonds; i++)
+            for (int i = 1; i <= diamondSizes; i++)
             {
                 diamondMaps.Add(i, DiamondLevelObject.GetObjectLayout(i));
                 // Odd-sized diamonds use the even set and even-sized diamonds use the odd set.
@@ -245,10 +245,10 @@ namespace Assets.Levels
             // cells into it, so any remaining slots stay false.
             var touches = new bool[objMap.GetLength(0)*objMap.GetLength(1) - CountBlocks(objMap, BlockState.Empty)];
 
-            var usefullCoords = new List<DetailedCoordinate>();
+            var usefulCoords = new List<DetailedCoordinate>();
 
             int curHeader;
-            int uniqueheaders = 0;
+            int matchingHeaders = 0;
 
             for (int i = halfLengthSize; i < lvl.GetLength(0) - halfLengthSize; i++)
             {
@@ -257,16 +257,16 @@ namespace Assets.Levels
                     curHeader = lvl[i, j];
                     if (ObjectFitsAt(i, j, objMap, lvl, blockStates, headers, touches))
                     {
-                        uniqueheaders = headers.Count(h => h == curHeader);
-                        if (uniqueheaders >= objHeaderSize - maxOverflow)
+                        matchingHeaders = headers.Count(h => h == curHeader);
+                        if (matchingHeaders >= objHeaderSize - maxOverflow)
                         {
                             var touchCounter = touches.Count(e => e);
-                            usefullCoords.Add(new DetailedCoordinate(i, j, uniqueheaders, curHeader , touchCounter));
+                            usefulCoords.Add(new DetailedCoordinate(i, j, matchingHeaders, curHeader , touchCounter));
                         }
                     }
                 }
             }
-            return usefullCoords;
+            return usefulCoords;
         }
 
         //Faster method which only looks at the supplied coordinates
@@ -276,10 +276,10 @@ namespace Assets.Levels
             var objHeaderSize = headerSize(objMap);
             var headers = new int[objHeaderSize];
 
-            var usefullCoords = new List<DetailedCoordinate>();
+            var usefulCoords = new List<DetailedCoordinate>();
 
             int curHeader;
-            int uniqueheaders = 0;
+            int matchingHeaders = 0;
 
             foreach (var coord in coords)
             {
@@ -292,14 +292,14 @@ namespace Assets.Levels
                 curHeader = lvl[i, j];
                 if (ObjectFitsAt(i, j, objMap, lvl, blockStates, headers))
                 {
-                    uniqueheaders = headers.Count(h => h == curHeader);
-                    if (uniqueheaders >= objHeaderSize - maxOverflow)
+                    matchingHeaders = headers.Count(h => h == curHeader);
+                    if (matchingHeaders >= objHeaderSize - maxOverflow)
                     {
-                        usefullCoords.Add(new DetailedCoordinate(i, j, uniqueheaders, curHeader));
+                        usefulCoords.Add(new DetailedCoordinate(i, j, matchingHeaders, curHeader));
                     }
                 }
             }
-            return usefullCoords;
+            return usefulCoords;
         }
 
         /// <summary>

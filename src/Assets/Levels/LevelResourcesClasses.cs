@@ -12,15 +12,15 @@ namespace Assets.Levels
         private string levelLinker;
 
         /// <summary>
-        /// The last parameter is stored as the linker asset name. levelNumber becomes the Id.
+        /// levelNumber becomes the Id.
         /// </summary>
-        public LevelResource(int levelNumber, string name, string factFile, string levelMap, string id)
+        public LevelResource(int levelNumber, string name, string factFile, string levelMap, string levelLinker)
         {
             this.id = levelNumber;
             this.name = name;
             this.factFile = factFile;
             this.levelMap = levelMap;
-            this.levelLinker = id;
+            this.levelLinker = levelLinker;
         }
 
         public string Name { get { return name; } set { name = value; } }
