@@ -230,7 +230,6 @@ public abstract class BasePie : MonoBehaviour {
   protected Mesh AddSubmesh(Mesh m, Vector3[] ver, int[] tri, Vector2[] uvs) {
     Vector3[] originalVertices = m.vertices;
     Vector2[] originalUVs = m.uv;
-    int[] originalTriangles = m.triangles;
     int vertexOffset = originalVertices.Length;
     for (int triOffset = 0; triOffset < tri.Length; triOffset++) {
       // Local indices are shifted past the existing vertices, because all submeshes share one

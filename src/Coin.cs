@@ -14,7 +14,7 @@ public class Coin : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		// Size follows value: 10 of max 50 gives 0.6 + 0.2 = 0.8.
-		scale = 0.6f + (float)coinValue/(float)maxCoinValue;
+		scale = 0.6f + (float)coinValue/maxCoinValue;
 		transform.localScale = transform.localScale * scale;
 	}
 	

@@ -24,7 +24,7 @@ public class CoinManager : MonoBehaviour {
 	public void SpawnCoins(int points, Vector3 location){
 		// Rounds to a multiple of the smallest coin, e.g. 23 with min 5 becomes 25, so the loop
 		// can reach exactly zero.
-		points = (int)Mathf.Round((float)points/(float)min)*min;
+		points = (int)Mathf.Round((float)points/min)*min;
 		while(points > 0){
 			// Coins too big for the remainder are rejected and redrawn, so the loop ends only
 			// because the smallest coin always fits.

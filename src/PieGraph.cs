@@ -204,7 +204,6 @@ public class PieGraph : BasePie {
 			// the first time.
 			if ( JumpTextManager.get () != null ) {
 				
-				var v3 = transform.position + Vector3.up * size / 2 ;
 				titleText.SetActive ( true ) ;
 				rangeText.SetActive ( true ) ;
 				unitText.SetActive ( true ) ;

@@ -53,14 +53,11 @@ public class Score : MonoBehaviour {
 		renderer.sortingOrder = order;
 		
 		// Multiplier and life texts always get layer 6 order 5, whatever order and id are passed.
-		int o = 5;
-		int s = 6;
+		goTextMultiplier.renderer.sortingLayerID = 6;
+		goTextMultiplier.renderer.sortingOrder = 5;
 		
-		goTextMultiplier.renderer.sortingLayerID = s;
-		goTextMultiplier.renderer.sortingOrder = o;
-		
-		lifeCounter.renderer.sortingLayerID = s;
-		lifeCounter.renderer.sortingOrder = o;
+		lifeCounter.renderer.sortingLayerID = 6;
+		lifeCounter.renderer.sortingOrder = 5;
 	}
 	
 	public void ShowOnMenu(){
@@ -70,10 +67,7 @@ public class Score : MonoBehaviour {
 		}
 		hidden = false;
 
-		int o = 20;
-		int s = 6;
-		
-		SetOrder(o,s);
+		SetOrder(20,6);
 		
 	}
 	
@@ -82,10 +76,7 @@ public class Score : MonoBehaviour {
 			return;
 		}
 		hidden = true;
-		int o = 5;
-		int s = 6;
-		
-		SetOrder(o,s);
+		SetOrder(5,6);
 	}
 	
 	public void UpdateHealth(){
@@ -110,7 +101,7 @@ public class Score : MonoBehaviour {
 	public void IncreaseMultiplier() {
 		multiplier++;
 		// Clamped so the multiplier never exceeds maxMultiplier.
-		multiplier = Math.Min(maxMultiplier,multiplier);;
+		multiplier = Math.Min(maxMultiplier,multiplier);
 	}
 	public void MaxMultiplier() {
 		multiplier = maxMultiplier;

@@ -28,7 +28,7 @@ public class SoundManager : MonoBehaviour {
 		// Every play creates a new child object; SoundFinished is attached to each one.
 		GameObject go = new GameObject("sound");
 			
-		AudioSource soundSource = (AudioSource) go.AddComponent<AudioSource>();
+		AudioSource soundSource = go.AddComponent<AudioSource>();
 		go.AddComponent<SoundFinished>();
 		go.transform.parent = transform;
 		return soundSource;

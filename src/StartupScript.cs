@@ -9,7 +9,6 @@ public class StartupScript : MonoBehaviour {
 		string pathGemeentes="csv/Gemeentes";
 		string pathLevel="csv/Levels/nederlandlvl_60_25";
 		string pathLevelMapping="csv/LevelMappings/Provincies_nederland";
-		int initialWidth=10;
 
 		Debug.Log ("Generating level");
 		DateTime before=DateTime.Now;
