@@ -63,24 +63,24 @@ public class ObstacleManager : MonoBehaviour {
     lvl = Levels.LevelHelper.GenerateLevel(levelMap, factSource, levelLinker);
 
     // make sure levels with several facts hold both fact types
-    IEnumerable<Levels.FactLevelObject> ifacts = lvl.Objects.OfType<Levels.FactLevelObject>();
-    if (ifacts.Count() > 1) {
-      bool alwaysHasNumerical = ifacts.Any(f => f.Fact.FactIsNumerical);
-      bool alwaysHasMinMax = ifacts.Any(f => !f.Fact.FactIsNumerical);
+    IEnumerable<Levels.FactLevelObject> facts = lvl.Objects.OfType<Levels.FactLevelObject>();
+    if (facts.Count() > 1) {
+      bool hasNumerical = facts.Any(f => f.Fact.FactIsNumerical);
+      bool hasMinMax = facts.Any(f => !f.Fact.FactIsNumerical);
 
-      if (!alwaysHasMinMax || !alwaysHasNumerical) {
+      if (!hasMinMax || !hasNumerical) {
         // Removing one fact frees a slot. The loops below add a size-3 fact of the missing type,
         // and any of the wrong type is removed again.
-        Levels.FactLevelObject replace = ifacts.First();
+        Levels.FactLevelObject replace = facts.First();
         lvl.RemoveObject(replace);
 
         // Retries until AddFact yields a numerical fact. If the source never supplies one, this
         // loop never ends.
-        while (!alwaysHasNumerical) {
-          Levels.FactLevelObject added = lvl.AddFact(3, lvl.GetValidCoordinates(Levels.FactLevelObject.GetObjectLayout(3)), true);
+        while (!hasNumerical) {
+          Levels.FactLevelObject added = lvl.AddFact(Levels.LevelHelper.FACT_SIZE, lvl.GetValidCoordinates(Levels.FactLevelObject.GetObjectLayout(Levels.LevelHelper.FACT_SIZE)), true);
           if (added != null) {
             if (added.Fact.FactIsNumerical) {
-              alwaysHasNumerical = true;
+              hasNumerical = true;
             }
             else {
               lvl.RemoveObject(added);
@@ -88,11 +88,11 @@ public class ObstacleManager : MonoBehaviour {
           }
         }
 
-        while (!alwaysHasMinMax) {
-          Levels.FactLevelObject added = lvl.AddFact(3, lvl.GetValidCoordinates(Levels.FactLevelObject.GetObjectLayout(3)), true);
+        while (!hasMinMax) {
+          Levels.FactLevelObject added = lvl.AddFact(Levels.LevelHelper.FACT_SIZE, lvl.GetValidCoordinates(Levels.FactLevelObject.GetObjectLayout(Levels.LevelHelper.FACT_SIZE)), true);
           if (added != null) {
             if (!added.Fact.FactIsNumerical) {
-              alwaysHasMinMax = true;
+              hasMinMax = true;
             }
             else {
               lvl.RemoveObject(added);
@@ -171,8 +171,7 @@ public class ObstacleManager : MonoBehaviour {
   /// </summary>
   public Vector3 DerivePosition(Levels.LevelObject lo) {
     float cellWidth = levelBounds.size.x / lvl.Width;
-    float cellHeight = (levelBounds.size.y) / lvl.Height;
-    cellHeight = cellWidth;
+    float cellHeight = cellWidth;
     return levelBounds.min + new Vector3(cellWidth * lo.XCoord, cellHeight * lo.YCoord, 0);
   }
 

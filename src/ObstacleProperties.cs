@@ -286,15 +286,15 @@ public class ObstacleProperties : MonoBehaviour {
     if (animating) {
       // Clamping to [0, duration] holds the start pose during the negative delay and the end pose
       // after it.
-      var clampedAnimTimeA = Mathf.Max(0, Mathf.Min(animTime, animScaleDuration));
-      var clampedAnimTimeB = Mathf.Max(0, Mathf.Min(animTime, animRotationDuration));
+      var clampedScaleTime = Mathf.Max(0, Mathf.Min(animTime, animScaleDuration));
+      var clampedRotationTime = Mathf.Max(0, Mathf.Min(animTime, animRotationDuration));
       if (poppingOut) {
-        this.transform.localScale = Ease.oCubic(clampedAnimTimeA, baseScale, animScale - baseScale, animScaleDuration);
-        this.transform.eulerAngles = V.z(baseRotation.eulerAngles, Ease.oCubic(clampedAnimTimeB, baseRotation.eulerAngles.z, animRotation, animRotationDuration));
+        this.transform.localScale = Ease.oCubic(clampedScaleTime, baseScale, animScale - baseScale, animScaleDuration);
+        this.transform.eulerAngles = V.z(baseRotation.eulerAngles, Ease.oCubic(clampedRotationTime, baseRotation.eulerAngles.z, animRotation, animRotationDuration));
       }
       else {
-        this.transform.localScale = Ease.oCubic(clampedAnimTimeA, baseScale - animScale, animScale, animScaleDuration);
-        this.transform.eulerAngles = V.z(baseRotation.eulerAngles, Ease.oCubic(clampedAnimTimeB, baseRotation.eulerAngles.z - animRotation, animRotation, animRotationDuration));
+        this.transform.localScale = Ease.oCubic(clampedScaleTime, baseScale - animScale, animScale, animScaleDuration);
+        this.transform.eulerAngles = V.z(baseRotation.eulerAngles, Ease.oCubic(clampedRotationTime, baseRotation.eulerAngles.z - animRotation, animRotation, animRotationDuration));
       }
 
       // The finish is only checked after animTime passes the longer of the scale and rotation

@@ -50,7 +50,7 @@ public class PieGraph : BasePie {
 	int current = 0 ;
 	
 	private float deathTimer;
-	private bool finatHit;
+	private bool wasHit;
 
 	
 	void Start () {	
@@ -249,8 +249,8 @@ public class PieGraph : BasePie {
 		Increase () ;
 
 		
-		if ( !finatHit ) {
-			finatHit = true;
+		if ( !wasHit ) {
+			wasHit = true;
 		}
 	}
 	

@@ -26,8 +26,8 @@ public class TExtjes : MonoBehaviour {
 	void Update () {
 		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 		RaycastHit[] hits = Physics.RaycastAll(ray);
-		foreach(RaycastHit hhh in hits){
-			if(hhh.transform.gameObject.GetComponent<Clicker>()!=null)
+		foreach(RaycastHit hit in hits){
+			if(hit.transform.gameObject.GetComponent<Clicker>()!=null)
 			     Debug.Log("CUSTOM HOVER");
 		}
 		// Samples the ray 100 units out; beyond a height of 20 either way the list scrolls at 10

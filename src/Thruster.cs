@@ -14,7 +14,7 @@ public class Thruster:MonoBehaviour {
 
 	float normalLifetime;
 	float normalSize;
-	float baseEmision;
+	float baseEmission;
 
 	float power=1;
 
@@ -49,7 +49,7 @@ public class Thruster:MonoBehaviour {
 
 		normalLifetime=smokeSystem.startLifetime;
 		normalSize=smokeSystem.startSize;
-		baseEmision=smokeSystem.emissionRate;
+		baseEmission=smokeSystem.emissionRate;
 	}
 	
 	// Update is called once per frame
@@ -69,7 +69,7 @@ public class Thruster:MonoBehaviour {
 			smokeSystem.emissionRate=0;
 			smokeSystem.enableEmission=false;
 		}else{
-			smokeSystem.emissionRate=baseEmision;
+			smokeSystem.emissionRate=baseEmission;
 			smokeSystem.enableEmission=true;
 		}
 	}

@@ -12,7 +12,7 @@ namespace Assets.Levels
     /// </summary>
     public class LevelHelper
     {
-        const int FACT_SIZE = 3;
+        public const int FACT_SIZE = 3;
         const int FACT_COUNT = 3;
 
         struct LevelFile
