@@ -1,4 +1,4 @@
-// Job 14: the fact charts (PieChart, PieGraph on BasePie), hit through SpaceShipDummy -> ObstacleProperties.
+// The fact charts (PieChart, PieGraph on BasePie), hit through SpaceShipDummy -> ObstacleProperties.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// Jobs 13 and 15-18: energy, texts, effects, sound and the text list, with the test doing the engine's part.
+// Energy, texts, effects, sound and the text list, with the test doing the engine's part.
 using System;
 using System.Collections.Generic;
 using System.IO;

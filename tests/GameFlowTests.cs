@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static ObstacleTests;
 
-// Job 8: the game loads, builds, wins and loses levels, on the example's scene.
+// The game loads, builds, wins and loses levels, on the example's scene.
 public class GameFlowTests {
     Scene s;
     Collider2D bumper;

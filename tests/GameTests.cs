@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static ObstacleTests;
 
-// Jobs 7, 11 and 12: the startup script, pickups and the score.
+// The startup script, pickups and the score.
 public class GameTests {
     // Records each line the game logs, so a multi-line map stays one entry.
     internal class LogRecorder : StringWriter {

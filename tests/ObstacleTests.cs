@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 10: hitting obstacles; helpers the other game tests share.
+// Hitting obstacles; helpers the other game tests share.
 public class ObstacleTests {
     internal static void Frames(int count, float delta = 0.05f) {
         for (int i = 0; i < count; i++) {

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using static ObstacleTests;
 
-// Job 9: the mothership, the ship, the cursor and the target, driven by mouse and keys, on the
+// The mothership, the ship, the cursor and the target, driven by mouse and keys, on the
 // example's scene.
 public class ShipTests {
     [Fact]
